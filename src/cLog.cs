@@ -37,9 +37,9 @@ namespace GalviVel.SllSetter
             {
                 isApp = false;
             }
-            // The timestamp uses a 12-hour clock with no AM/PM marker, and "\r" joins it to the
-            // message inside the encoded text.
-            Line = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") +  "\r" + Line;
+            // The timestamp uses a 24-hour clock, and "\r" joins it to the message inside the
+            // encoded text.
+            Line = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") +  "\r" + Line;
 
             StreamWriter sw = new StreamWriter(path+"\\data.rdb", isApp);
 
