@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Configuration.Install;
 using System.IO;
 using System.ServiceProcess;
-using System.Threading;
 
 namespace GalviVel.SllSetter.Example
 {
@@ -45,15 +44,12 @@ namespace GalviVel.SllSetter.Example
             Step("InstallmyService: isServiceIsExisted = " + ServiceHelper.isServiceIsExisted(name));
             Step("GetWindowsServiceStartType = " + ServiceHelper.GetWindowsServiceStartType(name, out state) + " " + state);
             Step("SetWindowsServiceStartType(auto) = " + ServiceHelper.SetWindowsServiceStartType(name, 2));
-            // sc runs on its own after the call returns: give it a moment to finish.
-            Thread.Sleep(1000);
             Step("GetWindowsServiceStartType = " + ServiceHelper.GetWindowsServiceStartType(name, out state) + " " + state);
             ServiceHelper.Start(name);
             Step("Start: done");
             ServiceHelper.Stop(name);
             Step("Stop: done");
             Step("ChangeServicePath = " + ServiceHelper.ChangeServicePath(name, Path.Combine(Path.GetDirectoryName(exe), "Sll Setter Example.exe")));
-            Thread.Sleep(1000);
             ServiceHelper.UnInstallmyService(name, exe);
             Step("UnInstallmyService: isServiceIsExisted = " + ServiceHelper.isServiceIsExisted(name));
 

@@ -147,6 +147,8 @@ namespace GalviVel.SllSetter
                 psi.Arguments = "qc " + QuoteArgument(sServiceName);
                 Process Proc = Process.Start(psi);
                 string s = Proc.StandardOutput.ReadToEnd();
+                Proc.WaitForExit();
+                Proc.Close();
                 // IndexOf > 0 rejects a match at position 0, which the sc output does not begin
                 // with. Any other text, such as an unknown service, gives 0 with an empty sState.
                 if (s.IndexOf("AUTO_START") > 0)
@@ -212,10 +214,12 @@ namespace GalviVel.SllSetter
                 }
                 // sc needs the space after "start=". Without it the option is not parsed.
                 psi.Arguments = "config " + QuoteArgument(sServiceName) + " start= " + sParam;
-                // The result of sc is never checked, so true only means sc.exe was launched, not
-                // that the change was applied.
-                Process.Start(psi);
-                return true;
+                // True only when sc exits with 0, that is when the change was applied.
+                using (Process Proc = Process.Start(psi))
+                {
+                    Proc.WaitForExit();
+                    return Proc.ExitCode == 0;
+                }
             }
             catch
             {
@@ -242,8 +246,11 @@ namespace GalviVel.SllSetter
                 // The whole new path is quoted as one argument, so a path with spaces reaches sc
                 // as a single binpath value.
                 psi.Arguments = "config " + QuoteArgument(sServiceName) + " binpath= " + QuoteArgument(path);
-                Process.Start(psi);
-                return true;
+                using (Process Proc = Process.Start(psi))
+                {
+                    Proc.WaitForExit();
+                    return Proc.ExitCode == 0;
+                }
             }
             catch
             {

@@ -74,13 +74,14 @@ namespace GalviVel.SllSetter
             {
             // Any read or decode failure returns the lines decoded so far, or an empty list if the
             // file cannot be opened.
-            StreamReader sr = new StreamReader(path, true);
+            using (StreamReader sr = new StreamReader(path, true))
+            {
             string lineData="";
             while ((lineData = sr.ReadLine()) != null)
             {                
                 results.Add(DecodeBase64(lineData));
             }
-            sr.Close();
+            }
             }
             catch
             {}
@@ -92,11 +93,12 @@ namespace GalviVel.SllSetter
             string outdata = "";
             try
             {
-                StreamReader sr = new StreamReader(path+"\\"+ filename, true);
+                using (StreamReader sr = new StreamReader(path+"\\"+ filename, true))
+                {
                 // Only the first line is decoded. An empty file gives null, which throws and
                 // leaves the result as "".
                 outdata = DecodeBase64(sr.ReadLine());
-                sr.Close();
+                }
             }
             catch
             { }
