@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.ServiceProcess;
-using System.Threading;
 using Xunit;
 
 namespace GalviVel.SllSetter.Tests
@@ -20,18 +19,12 @@ namespace GalviVel.SllSetter.Tests
             ServiceHelper.UnInstallmyService(Name, Exe);
         }
 
-        // The output of "sc qc NAME", once it holds the expected text or after a few seconds:
-        // SetWindowsServiceStartType and ChangeServicePath return before sc ends.
-        private static string QueryUntil(string expected)
+        // The output of "sc qc NAME".
+        private static string Query()
         {
-            string output = "";
-            for (int i = 0; i < 50 && !output.Contains(expected); i++)
-            {
-                Thread.Sleep(100);
-                Process sc = Process.Start(new ProcessStartInfo("sc.exe", "qc " + Name) { UseShellExecute = false, RedirectStandardOutput = true });
-                output = sc.StandardOutput.ReadToEnd();
-                sc.WaitForExit();
-            }
+            Process sc = Process.Start(new ProcessStartInfo("sc.exe", "qc " + Name) { UseShellExecute = false, RedirectStandardOutput = true });
+            string output = sc.StandardOutput.ReadToEnd();
+            sc.WaitForExit();
             return output;
         }
 
@@ -67,12 +60,10 @@ namespace GalviVel.SllSetter.Tests
             ServiceHelper.InstallmyService(null, Name, Exe);
             string state;
             Assert.True(ServiceHelper.SetWindowsServiceStartType(Name, 2));
-            QueryUntil("AUTO_START");
             Assert.Equal(2, ServiceHelper.GetWindowsServiceStartType(Name, out state));
             Assert.Equal("AUTO_START", state);
 
             Assert.True(ServiceHelper.SetWindowsServiceStartType(Name, 4));
-            QueryUntil("DISABLED");
             Assert.Equal(4, ServiceHelper.GetWindowsServiceStartType(Name, out state));
             Assert.Equal("DISABLED", state);
         }
@@ -83,7 +74,7 @@ namespace GalviVel.SllSetter.Tests
             ServiceHelper.InstallmyService(null, Name, Exe);
             string path = @"C:\Program Files\Sll Setter\";
             Assert.True(ServiceHelper.ChangeServicePath(Name, path));
-            Assert.Contains("BINARY_PATH_NAME   : " + path + Environment.NewLine, QueryUntil("Sll Setter"));
+            Assert.Contains("BINARY_PATH_NAME   : " + path + Environment.NewLine, Query());
         }
 
         [Fact]
