@@ -12,7 +12,7 @@ using System.Configuration.Install;
 namespace GalviVel.SllSetter
 {
     /// <summary>
-    /// winsercviel的相关帮助类。
+    /// windows服务的相关帮助类。
     /// </summary>
     public class ServiceHelper
     {
@@ -49,7 +49,7 @@ namespace GalviVel.SllSetter
         /// <summary>
         /// 判断的指定的服务是否已存在
         /// </summary>
-        /// <param name="NameService">被判断的本地server名或者服务名,前者指serversic，如“NCService”，后者指serversicname，如“nckernel”</param>
+        /// <param name="NameService">被判断的本地server名或者服务名,前者指serversic，如“NCService”，后者指ServiceName，如“nckernel”</param>
         /// <returns>已存在返回true，否则返回false</returns>
         public static bool isServiceIsExisted(string NameService)
         {
